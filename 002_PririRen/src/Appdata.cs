@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.IO;
 using System.Windows.Forms;
 using System.Runtime.Serialization;
@@ -66,6 +67,22 @@ class AppData
 	public static String AUTO_UPDATE_BASE_URL = "https://updates.example/upgrade/windows/userutility/";
 
 	public static String ROUTER_AUTH_URL = "http://router.example/";
+	public static String ROUTER_LOGIN = "router.example";
+
+	// an appSettings entry of the same name in the program's config file replaces each address
+	static AppData()
+	{
+		ROUTER_LOGIN = Setting("ROUTER_LOGIN", ROUTER_LOGIN);
+		ROUTER_AUTH_URL = Setting("ROUTER_AUTH_URL", ROUTER_AUTH_URL);
+		WEBSITE_API_URL_PRODUCTION = Setting("WEBSITE_API_URL_PRODUCTION", WEBSITE_API_URL_PRODUCTION);
+		WEBSITE_API_URL_DEV = Setting("WEBSITE_API_URL_DEV", WEBSITE_API_URL_DEV);
+		AUTO_UPDATE_BASE_URL = Setting("AUTO_UPDATE_BASE_URL", AUTO_UPDATE_BASE_URL);
+	}
+
+	static String Setting(String name, String value)
+	{
+		return ConfigurationManager.AppSettings[name] ?? value;
+	}
 
 	public String WebsiteAccountUrl()
 	{

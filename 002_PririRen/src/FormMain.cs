@@ -271,7 +271,7 @@ namespace PririRen
             LogOut();
         }
 
-        protected void LogIn_Click(Object sender, EventArgs e)
+        public void LogIn_Click(Object sender, EventArgs e)
         {
             NotifyIcon_DoubleClick(sender, e);
         }
@@ -370,7 +370,7 @@ namespace PririRen
         {
             bool exit = forceExit;
             if (AppData.Instance.DisableParentalControlsMode) exit = true;
-            if (ApplicationError.NoError != userControlStartup.CurrentError) exit = true;
+            if (WebsiteErrors.NoError != userControlStartup.CurrentError) exit = true;
 
             if (exit) return;
 

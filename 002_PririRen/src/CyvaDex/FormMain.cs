@@ -85,7 +85,7 @@ namespace CyvaDex
             SwitchToStartup();
             userControlStartup.ProgressStart();
 
-            Text += " " + AppData.APP_VERSION_FOR_AUTO_UPDATE;
+            Text += " " + ProgramVersion.APP_VERSION;
         }
 
         /// <summary>
@@ -376,7 +376,7 @@ namespace CyvaDex
             {
                 doExit = true;
             }
-            if (StartupErrors.NoError != userControlStartup.CurrentError)
+            if (WebsiteErrors.NoError != userControlStartup.CurrentError)
             {
                 doExit = true;
             }
@@ -491,7 +491,7 @@ namespace CyvaDex
             else
             {
                 url = string.Format("?version={0}&id={1}",
-                    AppData.APP_VERSION_FOR_AUTO_UPDATE,
+                    ProgramVersion.APP_VERSION,
                     AppData.Instance.UniqueId);
             }
 
@@ -617,7 +617,7 @@ namespace CyvaDex
         {
             parentDeviceId = null;
 
-            if (ForcedFailureType.NoNetork == AppData.Instance.ForcedFailure)
+            if (ForcedFailureType.NoNetwork == AppData.Instance.ForcedFailure)
             {
                 return RouterErrors.NoNetwork;
             }
