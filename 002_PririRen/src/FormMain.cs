@@ -101,9 +101,11 @@ namespace PririRen
         {
             if (resident)
             {
-                Hide();
+                // Under Mono, changing ShowInTaskbar recreates the window and shows it again, so the
+                // window is hidden after that.
                 notifyIcon.Visible = true;
                 ShowInTaskbar = false;
+                Hide();
                 return;
             }
             notifyIcon.Visible = false;
@@ -510,7 +512,7 @@ namespace PririRen
 				string msg = string.Format(T.S("You need to update to version {0}."), version);
 				MessageBox.Show(msg);
 				Util.LaunchBrowser(downloadUrl);
-				Application.Exit();
+				ExitApp();
 				return;
 			}
 
@@ -626,7 +628,7 @@ namespace PririRen
             {
                 SetUserAccountsDelegate foo =
                     SetUserAccountsThreadSafe;
-                BeginInvoke(foo, userAccounts);
+                BeginInvoke(foo, new object[] { userAccounts });
                 return;
             }
             SwitchToUserAccounts(userAccounts);
