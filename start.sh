@@ -1,24 +1,38 @@
 #!/usr/bin/env bash
-# Starts the User Utility with the given switches: builds it if needed, and gives it a display
-# (Xvfb :99 with a tray) when none is set.
+# Starts the User Utility with the given switches, talking to the stand-ins: builds it if needed,
+# starts the stand-ins (stubs/standins.sh) and, when no DISPLAY is set, Xvfb :99 with a tray; stops
+# what it started when the program exits. Needs root for the router's network namespace.
 set -euo pipefail
 cd "$(dirname "$0")"
-dotnet build PririRen.csproj -nologo -v q
+dotnet build PririRen.csproj -nologo -v q -clp:ErrorsOnly
 out=bin/Debug/net48
+cp stubs/PririRen.exe.config $out/
 # Mono names another process after its runtime binary; a copy of the runtime named PririRen lets
 # the program's single-instance check see a running PririRen.
 [ -x $out/PririRen ] || cp "$(readlink -f "$(command -v mono)")" $out/PririRen
 
+started=""
+stop() {
+    kill $started 2>/dev/null || true
+    wait $started 2>/dev/null || true
+    standins_down
+}
+trap stop EXIT
+
+if ! pgrep -f "PririRen PririRen.exe" >/dev/null; then
+    source stubs/standins.sh
+    standins_up stubs/.state
+else
+    standins_down() { :; }
+fi
 if [ -z "${DISPLAY:-}" ]; then
     export DISPLAY=:99
-    if [ ! -e /tmp/.X99-lock ]; then
+    if ! kill -0 "$(cat /tmp/.X99-lock 2>/dev/null)" 2>/dev/null; then
         Xvfb :99 -screen 0 1024x768x24 >/dev/null 2>&1 &
-        xvfb=$!
+        started="$!"
         sleep 1
         trayer --edge bottom --align right >/dev/null 2>&1 &
-        tray=$!
-        trap 'kill $tray $xvfb' EXIT
+        started="$started $!"
     fi
 fi
-cd $out
-./PririRen PririRen.exe "$@"
+(cd $out && ./PririRen PririRen.exe "$@")
