@@ -11,6 +11,8 @@ namespace PririRen.Tests
     /// </summary>
     class ProgramWindow : IDisposable
     {
+        const BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic;
+
         public FormMain Form;
         readonly Thread thread;
 
@@ -55,6 +57,14 @@ namespace PririRen.Tests
         }
 
         /// <summary>
+        /// Queues the action on the window's thread without waiting, for one that opens a message box.
+        /// </summary>
+        public void Post(Action a)
+        {
+            Form.BeginInvoke(a);
+        }
+
+        /// <summary>
         /// A private field of the window, or of one of its panels: "userControlStartup.labelStatus".
         /// </summary>
         public T Get<T>(string path)
@@ -62,7 +72,7 @@ namespace PririRen.Tests
             object o = Form;
             foreach (string name in path.Split('.'))
             {
-                o = o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
+                o = o.GetType().GetField(name, Private).GetValue(o);
             }
             return (T)o;
         }
@@ -70,6 +80,27 @@ namespace PririRen.Tests
         public string Text(string path)
         {
             return Ui(() => Get<Control>(path).Text);
+        }
+
+        public void Click(string path)
+        {
+            Ui(() => Get<Button>(path).PerformClick());
+        }
+
+        /// <summary>
+        /// Whether the window shows the panel, a field name such as "userControlMain".
+        /// </summary>
+        public bool Shows(string panel)
+        {
+            return Ui(() => Form.Controls.Count == 1 && Form.Controls[0] == Get<Control>(panel));
+        }
+
+        /// <summary>
+        /// Waits until the window shows the panel, with the text in the control of the path.
+        /// </summary>
+        public void WaitFor(string panel, string path, string text)
+        {
+            WaitFor(() => Shows(panel) && Get<Control>(path).Text == text, panel + " with " + text);
         }
 
         /// <summary>
@@ -85,9 +116,37 @@ namespace PririRen.Tests
             }
         }
 
+        /// <summary>
+        /// Waits for the message box that the window opens, answers it and returns its text.
+        /// </summary>
+        public string AnswerMessageBox(DialogResult answer)
+        {
+            string text = null;
+            WaitFor(() =>
+            {
+                foreach (Form f in Application.OpenForms)
+                {
+                    if (f.GetType().Name != "MessageBoxForm") continue;
+                    text = (string)f.GetType().GetField("msgbox_text", Private).GetValue(f);
+                    f.DialogResult = answer;
+                    return true;
+                }
+                return false;
+            }, "a message box");
+            return text;
+        }
+
+        /// <summary>
+        /// Whether the message loop has ended, waiting up to 20 seconds.
+        /// </summary>
+        public bool Ended()
+        {
+            return thread.Join(20000);
+        }
+
         public void Dispose()
         {
-            Ui(() => Form.ExitApp());
+            if (thread.IsAlive) Ui(() => Form.ExitApp());
             thread.Join();
         }
     }
