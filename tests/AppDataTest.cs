@@ -72,18 +72,12 @@ namespace PririRen.Tests
         [Fact]
         public void OldAuthSkipsTheRouter()
         {
-            string url = AppData.ROUTER_AUTH_URL;
-            AppData.ROUTER_AUTH_URL = "http://10.77.0.2:81/";
-            try
+            With(ref AppData.ROUTER_AUTH_URL, "http://10.77.0.2:81/", () =>
             {
                 Assert.Equal(-1, AppData.Instance.TryAuthenticate(new RouterControl()));
                 AppData.Instance.UseOldAuth = true;
                 Assert.Equal(0, AppData.Instance.TryAuthenticate(new RouterControl()));
-            }
-            finally
-            {
-                AppData.ROUTER_AUTH_URL = url;
-            }
+            });
         }
     }
 }

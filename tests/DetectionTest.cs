@@ -37,55 +37,38 @@ namespace PririRen.Tests
         [InlineData("{\"status\":\"success\",\"response\":null,\"error\":0,\"error_message\":\"\"}", "Error: couldn't download information about user accounts")]
         public void AnotherReplyOfTheWebServiceEndsOnItsError(string reply, string status)
         {
-            using (WebService service = new WebService(reply))
+            using (new WebService(reply))
             {
-                Start().WaitFor("userControlStartup", "userControlStartup.labelStatus", status);
+                With(ref AppData.WEBSITE_API_URL_PRODUCTION, "http://127.0.0.1:18088/v1/", () =>
+                    Start().WaitFor("userControlStartup", "userControlStartup.labelStatus", status));
             }
         }
 
         [Fact]
         public void AWebServiceThatCannotBeReachedIsNoNetwork()
         {
-            string url = AppData.WEBSITE_API_URL_PRODUCTION;
-            AppData.WEBSITE_API_URL_PRODUCTION = "http://127.0.0.1:18089/v1/";
-            try
-            {
-                Start().WaitFor("userControlStartup", "userControlStartup.labelStatus", "Error: Internet connection not found");
-            }
-            finally
-            {
-                AppData.WEBSITE_API_URL_PRODUCTION = url;
-            }
+            With(ref AppData.WEBSITE_API_URL_PRODUCTION, "http://127.0.0.1:18089/v1/", () =>
+                Start().WaitFor("userControlStartup", "userControlStartup.labelStatus", "Error: Internet connection not found"));
         }
 
         [Fact]
         public void ARouterThatDoesNotAnswerShowsTheLongError()
         {
-            string url = AppData.ROUTER_AUTH_URL;
-            AppData.ROUTER_AUTH_URL = "http://10.77.0.2:81/";
-            try
-            {
-                Start().WaitFor("userControlStartupLongError", "userControlStartupLongError.labelError", "Looks like there's no internet connectivity");
-            }
-            finally
-            {
-                AppData.ROUTER_AUTH_URL = url;
-            }
+            With(ref AppData.ROUTER_AUTH_URL, "http://10.77.0.2:81/", () =>
+                Start().WaitFor("userControlStartupLongError", "userControlStartupLongError.labelError", "Looks like there's no internet connectivity"));
         }
 
         /// <summary>
-        /// Answers every call with the same reply, in place of the web service.
+        /// Answers every call on 127.0.0.1:18088 with the same reply, in place of the web service.
         /// </summary>
         class WebService : IDisposable
         {
             readonly HttpListener listener = new HttpListener();
-            readonly string url = AppData.WEBSITE_API_URL_PRODUCTION;
 
             public WebService(string reply)
             {
                 listener.Prefixes.Add("http://127.0.0.1:18088/");
                 listener.Start();
-                AppData.WEBSITE_API_URL_PRODUCTION = "http://127.0.0.1:18088/v1/";
                 new Thread(() =>
                 {
                     while (listener.IsListening)
@@ -101,7 +84,6 @@ namespace PririRen.Tests
 
             public void Dispose()
             {
-                AppData.WEBSITE_API_URL_PRODUCTION = url;
                 listener.Close();
             }
         }

@@ -62,6 +62,23 @@ namespace PririRen.Tests
         }
 
         /// <summary>
+        /// Points one of AppData's addresses elsewhere while the action runs.
+        /// </summary>
+        protected static void With(ref string address, string value, Action action)
+        {
+            string old = address;
+            address = value;
+            try
+            {
+                action();
+            }
+            finally
+            {
+                address = old;
+            }
+        }
+
+        /// <summary>
         /// Replaces text in a stand-in's data file.
         /// </summary>
         protected static void Change(string file, string text, string by)
