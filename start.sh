@@ -1,6 +1,6 @@
 #!/usr/bin/env bash
 # Starts the User Utility with the given switches, talking to the stand-ins: builds it if needed,
-# starts the stand-ins (stubs/standins.sh) and, when no DISPLAY is set, Xvfb :99 with a tray; stops
+# starts the stand-ins (stubs/standins.sh) and, when no DISPLAY is set, Xvfb :77 with a tray; stops
 # what it started when the program exits. Needs root for the router's network namespace.
 set -euo pipefail
 cd "$(dirname "$0")"
@@ -13,8 +13,10 @@ cp stubs/PririRen.exe.config $out/
 
 started=""
 stop() {
-    kill $started 2>/dev/null || true
-    wait $started 2>/dev/null || true
+    if [ -n "$started" ]; then
+        kill $started
+        wait $started 2>/dev/null || true
+    fi
     standins_down
 }
 trap stop EXIT
@@ -26,9 +28,9 @@ else
     standins_down() { :; }
 fi
 if [ -z "${DISPLAY:-}" ]; then
-    export DISPLAY=:99
-    if ! kill -0 "$(cat /tmp/.X99-lock 2>/dev/null)" 2>/dev/null; then
-        Xvfb :99 -screen 0 1024x768x24 >/dev/null 2>&1 &
+    export DISPLAY=:77
+    if ! kill -0 "$(cat /tmp/.X77-lock 2>/dev/null)" 2>/dev/null; then
+        Xvfb :77 -screen 0 1024x768x24 >/dev/null 2>&1 &
         started="$!"
         sleep 1
         trayer --edge bottom --align right >/dev/null 2>&1 &
