@@ -44,9 +44,15 @@ namespace PririRen.Tests
             }
         }
 
-        [Fact]
-        public void AWebServiceThatCannotBeReachedIsNoNetwork()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void AWebServiceThatCannotBeReachedIsNoNetwork(bool thisComputerHasADeviceId)
         {
+            if (thisComputerHasADeviceId)
+            {
+                Change("router.json", "\"default\": \"PARENT-7F3A21\"", "\"default\": \"PARENT-7F3A21\", \"02:70:72:69:72:01\": \"CHILD-22B0\"");
+            }
             With(ref AppData.WEBSITE_API_URL_PRODUCTION, "http://127.0.0.1:18089/v1/", () =>
                 Start().WaitFor("userControlStartup", "userControlStartup.labelStatus", "Error: Internet connection not found"));
         }

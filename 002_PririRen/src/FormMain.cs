@@ -138,9 +138,9 @@ namespace PririRen
             {
                 s = T.S("You are not logged in.");
             }
-            // NotifyIcon.Text throws ArgumentException above 63 characters (127 from .NET 4.6.2
-            // on), so a long user name can make this assignment fail.
-            notifyIcon.Text = s;
+            // NotifyIcon.Text throws ArgumentException above 63 characters, so the tooltip keeps
+            // only the first 63 of a longer text.
+            notifyIcon.Text = s.Length > 63 ? s.Substring(0, 63) : s;
             userControlStatus.SetStatus(s);
         }
 
@@ -310,13 +310,13 @@ namespace PririRen
             }
 
             // The router calls are bracketed by ConfigurationStarted and ConfigurationFinished.
-            // The early returns skip ConfigurationFinished.
             parentalControls.ConfigurationStarted();
 
             string macAddress = AppData.Instance.MacAddress;
             status = parentalControls.DeleteMACAddress(macAddress);
             if (0 != status)
             {
+                parentalControls.ConfigurationFinished();
                 userControlStartupLongError.ShowLongErrorThreadSafe();
                 return;
             }
@@ -465,11 +465,13 @@ namespace PririRen
 			try
 			{
                 WebRequest req = WebRequest.Create(url);
-				HttpWebResponse resp = (HttpWebResponse) req.GetResponse();
-				Stream respStream = resp.GetResponseStream();
-				StreamReader sr = new StreamReader(respStream);
-				string respFromServer = sr.ReadToEnd();
-                j = JsonMapper.ToObject<UpgradeJsonResponse>(respFromServer);
+				using (HttpWebResponse resp = (HttpWebResponse) req.GetResponse())
+				using (Stream respStream = resp.GetResponseStream())
+				using (StreamReader sr = new StreamReader(respStream))
+				{
+					string respFromServer = sr.ReadToEnd();
+					j = JsonMapper.ToObject<UpgradeJsonResponse>(respFromServer);
+				}
 			}
 			catch
 			{
@@ -578,11 +580,13 @@ namespace PririRen
             // Only a status of exactly 1 counts as enabled.
             if (1 != status)
             {
+                parentalControls.ConfigurationFinished();
                 return RouterErrors.ParentalControlNotEnabled;
             }
 
             if (ForcedFailureType.ParentalControlNotEnabled == AppData.Instance.ForcedFailure)
             {
+                parentalControls.ConfigurationFinished();
                 return RouterErrors.ParentalControlNotEnabled;
             }
 
@@ -590,11 +594,13 @@ namespace PririRen
             parentDeviceId = parentalControls.GetDNSMasqDeviceID("default");
             if (null == parentDeviceId)
             {
+                parentalControls.ConfigurationFinished();
                 return RouterErrors.NoDefaultDeviceId;
             }
 
             if (ForcedFailureType.NoDefaultDeviceId == AppData.Instance.ForcedFailure)
             {
+                parentalControls.ConfigurationFinished();
                 return RouterErrors.NoDefaultDeviceId;
             }
 
@@ -714,6 +720,7 @@ namespace PririRen
 			int status = parentalControls.SetParentalControlEnable(false);
 			if (0 != status)
 			{
+				parentalControls.ConfigurationFinished();
 				FailedToDisableParentalControlsMsg();
 				return;
 			}
@@ -742,7 +749,15 @@ namespace PririRen
 
             if (AppData.Instance.MyChildDeviceId != null)
             {
-                deviceChildGetResponse = WebsiteApi.GetUserForChildDeviceId(AppData.Instance.MyChildDeviceId);
+                try
+                {
+                    deviceChildGetResponse = WebsiteApi.GetUserForChildDeviceId(AppData.Instance.MyChildDeviceId);
+                }
+                catch
+                {
+                    SetRouterError(RouterErrors.NoNetwork);
+                    return;
+                }
                 // If the lookup fails, UserName keeps its previous value, which can be null.
                 if (deviceChildGetResponse.status != "failure")
                 {

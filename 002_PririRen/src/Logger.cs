@@ -33,9 +33,10 @@ namespace PririRen
 
             // The file is opened and closed for each line; an I/O exception here reaches the
             // caller, unlike in LogExistingToFile.
-            System.IO.StreamWriter file = System.IO.File.AppendText(fileToLog_);
-            file.WriteLine(s);
-            file.Close();
+            using (System.IO.StreamWriter file = System.IO.File.AppendText(fileToLog_))
+            {
+                file.WriteLine(s);
+            }
         }
 
         public void LogExistingToFile(String filePath)
@@ -44,12 +45,13 @@ namespace PririRen
             // the rest are silently lost.
             try
             {
-                System.IO.StreamWriter file = System.IO.File.AppendText(filePath);
-                foreach (String s in log_)
+                using (System.IO.StreamWriter file = System.IO.File.AppendText(filePath))
                 {
-                    file.WriteLine(s);
+                    foreach (String s in log_)
+                    {
+                        file.WriteLine(s);
+                    }
                 }
-                file.Close();
             }
             catch (Exception)
             { }

@@ -118,8 +118,8 @@ namespace CyvaDex
         }
 
         /// <summary>
-        /// NotifyIcon.Text accepts at most 63 characters on .NET Framework, so the message plus
-        /// UserName has to fit in that.
+        /// NotifyIcon.Text accepts at most 63 characters on .NET Framework, so the tooltip keeps
+        /// only the first 63 of a longer message.
         /// </summary>
         public void SetLoggedInText()
         {
@@ -132,7 +132,7 @@ namespace CyvaDex
             {
                 statusString = string.Format("You're logged in as {0}.", AppData.Instance.UserName);
             }
-            notifyIcon.Text = statusString;
+            notifyIcon.Text = statusString.Length > 63 ? statusString.Substring(0, 63) : statusString;
             userControlStatus.SetStatus(statusString);
         }
 
@@ -321,6 +321,7 @@ namespace CyvaDex
             int deleteRet = control.DeleteMACAddress(macAddress);
             if (0 != deleteRet)
             {
+                control.ConfigurationFinished();
                 userControlStartupLongError.ShowLongErrorThreadSafe();
                 return;
             }
@@ -503,12 +504,14 @@ namespace CyvaDex
             try
             {
                 WebRequest wr = WebRequest.Create(url);
-                HttpWebResponse webResponse = (HttpWebResponse)wr.GetResponse();
-                Stream stream = webResponse.GetResponseStream();
-                StreamReader sr = new StreamReader(stream);
-                string responseString = sr.ReadToEnd();
+                using (HttpWebResponse webResponse = (HttpWebResponse)wr.GetResponse())
+                using (Stream stream = webResponse.GetResponseStream())
+                using (StreamReader sr = new StreamReader(stream))
+                {
+                    string responseString = sr.ReadToEnd();
 
-                response = JsonMapper.ToObject<UpgradeJsonResponse>(responseString);
+                    response = JsonMapper.ToObject<UpgradeJsonResponse>(responseString);
+                }
             }
             catch
             {
@@ -555,8 +558,8 @@ namespace CyvaDex
                 MessageBox.Show(s);
 
                 Util.LaunchBrowser(downloadUrl);
-                Application.Exit();
-
+                ExitApp();
+                return;
             }
 
             s = string.Format("New version {0} is available. Do you want to update?", version);
@@ -655,19 +658,23 @@ namespace CyvaDex
             // Only the exact value 1 counts as enabled.
             if (1 != pc)
             {
+                control.ConfigurationFinished();
                 return RouterErrors.ParentalControlNotEnabled;
             }
             if (ForcedFailureType.ParentalControlNotEnabled == AppData.Instance.ForcedFailure)
             {
+                control.ConfigurationFinished();
                 return RouterErrors.ParentalControlNotEnabled;
             }
             parentDeviceId = control.GetDNSMasqDeviceID("default");
             if (parentDeviceId == null)
             {
+                control.ConfigurationFinished();
                 return RouterErrors.NoDefaultDeviceId;
             }
             if (ForcedFailureType.NoDefaultDeviceId == AppData.Instance.ForcedFailure)
             {
+                control.ConfigurationFinished();
                 return RouterErrors.NoDefaultDeviceId;
             }
             // This may be null when this computer has no device ID on the router yet.
@@ -781,6 +788,7 @@ namespace CyvaDex
             int setPc = control.SetParentalControlEnable(false);
             if (0 != setPc)
             {
+                control.ConfigurationFinished();
                 FailedToDisableParentalControlsMsg();
                 return;
             }
@@ -801,11 +809,20 @@ namespace CyvaDex
             }
 
             SetStatusThreadSafe("Status: downloading accounts information", WebsiteErrors.NoError, false);
-            // A failed lookup of the current user is ignored, and UserName keeps its earlier
-            // value.
+            // A failure reply to the lookup of the current user is ignored, and UserName keeps its
+            // earlier value.
             if (AppData.Instance.MyChildDeviceId != null)
             {
-                WebApiResponseString myUser = WebsiteApi.GetUserForChildDeviceId(AppData.Instance.MyChildDeviceId);
+                WebApiResponseString myUser;
+                try
+                {
+                    myUser = WebsiteApi.GetUserForChildDeviceId(AppData.Instance.MyChildDeviceId);
+                }
+                catch
+                {
+                    SetRouterError(RouterErrors.NoNetwork);
+                    return;
+                }
                 if (myUser.status != "failure")
                 {
                     AppData.Instance.UserName = myUser.response;
