@@ -2393,7 +2393,7 @@ namespace Management
 			"Spreminjanje nastavitev po meri",
 			"Preverjanje, ali uporabljate PririRen ...",
 			"Preverjanje, ali je pripomoček Live Parental Controls omogočen ...",
-			"Omogočanje pripomočka Live Parental Controls ...",
+			"Onemogočanje pripomočka Live Parental Controls ...",
 			"Omogočanje pripomočka Live Parental Controls s privzetimi nastavitvami ...",
 			"Stanje",
 			"Onemogoči Live Parental Controls",
