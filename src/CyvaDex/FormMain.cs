@@ -688,7 +688,7 @@ namespace CyvaDex
 
         #endregion
 
-        #region Setup detection backgnround task
+        #region Setup detection background task
         private void SwitchToUserAccounts(string[] accountNames)
         {
             AppData app = AppData.Instance;

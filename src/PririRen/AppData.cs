@@ -214,7 +214,7 @@ class AppData
 
 	// use simple xor to make it bit harder to understand what's in the file we
 	// serialize user name and password to
-	static public String ProString(String s)
+	static public String XorString(String s)
 	{
 		if (s == null)
 			return null;
@@ -233,19 +233,19 @@ class AppData
 	public String RouterUserName {
 		get {
 			// Stored values are encoded; the properties return and accept plain text.
-			return ProString(persistedData.RouterUserName);
+			return XorString(persistedData.RouterUserName);
 		}
 		set {
-			persistedData.RouterUserName = ProString(value);
+			persistedData.RouterUserName = XorString(value);
 		}
 	}
 
 	public String RouterPassword {
 		get {
-			return ProString(persistedData.RouterPassword);
+			return XorString(persistedData.RouterPassword);
 		}
 		set {
-			persistedData.RouterPassword = ProString(value);
+			persistedData.RouterPassword = XorString(value);
 		}
 	}
 

@@ -81,9 +81,9 @@ namespace PririRen {
             return int.Parse(responseCodeStr);
         }
 
-        public static bool WasAuthenticationFailure(string soapRequest) {
+        public static bool WasAuthenticationFailure(string soapResponse) {
             // Only the presence of the element counts, whatever its value.
-            string responseCodeStr = GetElementValue(soapRequest, "AuthenticateResponseCode");
+            string responseCodeStr = GetElementValue(soapResponse, "AuthenticateResponseCode");
             if (responseCodeStr == null) {
                 return false;
             }
