@@ -224,8 +224,7 @@ namespace CyvaDex
         {
             if (InvokeRequired)
             {
-                SwitchToRouterPasswordFormDelegate d = new SwitchToRouterPasswordFormDelegate(SwitchToRouterPasswordThreadSafe);
-                this.BeginInvoke(d);
+                this.BeginInvoke(new SwitchToRouterPasswordFormDelegate(SwitchToRouterPasswordThreadSafe));
             }
             else
             {
@@ -260,8 +259,7 @@ namespace CyvaDex
             {
                 SetStatusThreadSafe("Status: detecting the router", WebsiteErrors.NoError, false);
                 SwitchToStartup();
-                SetupDetectionDelegate d = new SetupDetectionDelegate(SetupDetectionBackground);
-                d.BeginInvoke(null, null);
+                new SetupDetectionDelegate(SetupDetectionBackground).BeginInvoke(null, null);
             }
             else
             {
@@ -289,8 +287,7 @@ namespace CyvaDex
         {
             if (this.InvokeRequired)
             {
-                LogoutFinishedDelegate d = new LogoutFinishedDelegate(LogOutFinishedThreadSafe);
-                this.BeginInvoke(d);
+                this.BeginInvoke(new LogoutFinishedDelegate(LogOutFinishedThreadSafe));
             }
             else
             {
@@ -336,8 +333,7 @@ namespace CyvaDex
             SwitchToInfoNotice();
             SetResidentMode(false);
 
-            LogOutDelegate d = new LogOutDelegate(LogOutBackground);
-            d.BeginInvoke(null, null);
+            new LogOutDelegate(LogOutBackground).BeginInvoke(null, null);
         }
                 
         public void InfoNotice_Ok_Click(object sender, EventArgs e)
@@ -545,8 +541,7 @@ namespace CyvaDex
         {
             if (InvokeRequired)
             {
-                ShowUpgradeAvailableDelegate d = new ShowUpgradeAvailableDelegate(ShowUpgradeAvailableThreadSafe);
-                this.BeginInvoke(d, force, version, downloadUrl);
+                this.BeginInvoke(new ShowUpgradeAvailableDelegate(ShowUpgradeAvailableThreadSafe), force, version, downloadUrl);
                 return;
             }
 
@@ -710,8 +705,7 @@ namespace CyvaDex
         {
             if (this.InvokeRequired)
             {
-                SetUserAccountsDelegate d = new SetUserAccountsDelegate(SetUserAccountsThreadSafe);
-                this.BeginInvoke(d, new object[] { userAccounts });
+                this.BeginInvoke(new SetUserAccountsDelegate(SetUserAccountsThreadSafe), new object[] { userAccounts });
                 return;
             }
             SwitchToUserAccounts(userAccounts);
@@ -884,18 +878,15 @@ namespace CyvaDex
             {
                 this.Text = "Live Parental Controls Disabler";
                 SetStatusThreadSafe("Status: disabling parental controls on the router", WebsiteErrors.NoError, false);
-                DisableParentalControlsDelegate d_pc = new DisableParentalControlsDelegate(DisableParentalControlsBackground);
-                d_pc.BeginInvoke(null, null);
+                new DisableParentalControlsDelegate(DisableParentalControlsBackground).BeginInvoke(null, null);
                 return;
             }
 
             SetStatusThreadSafe("Status: detecting the router", WebsiteErrors.NoError, false);
             // The update check and router detection run at the same time on separate worker
             // threads. Neither waits for the other.
-            AutoUpgradeCheckDelegate d = new AutoUpgradeCheckDelegate(AutoUpgradeCheckBackground);
-            d.BeginInvoke(null, null);
-            SetupDetectionDelegate d2 = new SetupDetectionDelegate(SetupDetectionBackground);
-            d2.BeginInvoke(null, null);
+            new AutoUpgradeCheckDelegate(AutoUpgradeCheckBackground).BeginInvoke(null, null);
+            new SetupDetectionDelegate(SetupDetectionBackground).BeginInvoke(null, null);
         }
 
         /// <summary>

@@ -221,7 +221,7 @@ class AppData
 		char[] c = new char[s.Length];
 		for (int i=0; i<s.Length; i++)
 		{
-			int cv = ((int)s[i]);
+			int cv = s[i];
 			// XOR with 204 plus the index, so applying it twice returns the original; the same
 			// function both encodes and decodes. Example: first char 'a' (97) XOR 204 gives 173.
 			cv = cv ^ (204 + i);
@@ -286,8 +286,7 @@ class AppData
 	public FormMain FormMainInstance {
 		get {
 			// Throws if ApplicationContext is unset, or if MainForm is not a FormMain.
-			FormMain f = (FormMain)applicationContext.MainForm;
-			return f;
+			return (FormMain)applicationContext.MainForm;
 		}
 	}
 

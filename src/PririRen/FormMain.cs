@@ -221,9 +221,7 @@ namespace PririRen
         {
             if (InvokeRequired)
             {
-                SwitchToRouterPasswordFormDelegate foo =
-                    SwitchToRouterPasswordThreadSafe;
-                BeginInvoke(foo);
+                BeginInvoke(new SwitchToRouterPasswordFormDelegate(SwitchToRouterPasswordThreadSafe));
                 return;
             }
             SwitchToRouterPassword();
@@ -256,10 +254,9 @@ namespace PririRen
             {
                 SetStatusThreadSafe(T.S("Status: detecting the router"), WebsiteErrors.NoError, false);
                 SwitchToStartup();
-                SetupDetectionDelegate foo = SetupDetectionBackground;
                 // Delegate.BeginInvoke runs on the thread pool. Its exceptions are swallowed
                 // because EndInvoke is never called.
-                foo.BeginInvoke(null, null);
+                new SetupDetectionDelegate(SetupDetectionBackground).BeginInvoke(null, null);
             }
             else
             {
@@ -282,9 +279,7 @@ namespace PririRen
         {
             if (InvokeRequired)
             {
-                LogoutFinishedDelegate foo =
-                    LogOutFinishedThreadSafe;
-                BeginInvoke(foo);
+                BeginInvoke(new LogoutFinishedDelegate(LogOutFinishedThreadSafe));
                 return;
             }
             userControlInfoNotice.ProgressStop();
@@ -335,8 +330,7 @@ namespace PririRen
 			userControlInfoNotice.ProgressStart();
             SwitchToInfoNotice();
 			SetResidentMode(false);
-            LogOutDelegate foo = LogOutBackground;
-			foo.BeginInvoke(null, null);
+            new LogOutDelegate(LogOutBackground).BeginInvoke(null, null);
         }
 
         public void InfoNotice_Ok_Click(object sender, EventArgs e)
@@ -502,8 +496,7 @@ namespace PririRen
 		{
 	        if (InvokeRequired)
 	        {
-	            ShowUpgradeAvailableDelegate foo = ShowUpgradeAvailableThreadSafe;
-	            BeginInvoke(foo, force, version, downloadUrl);
+	            BeginInvoke(new ShowUpgradeAvailableDelegate(ShowUpgradeAvailableThreadSafe), force, version, downloadUrl);
 	            return;
 	        }
 
@@ -520,8 +513,7 @@ namespace PririRen
 
 			string question = string.Format(T.S("New version {0} is available. Do you want to update?"), version);
 			string cap = T.S("Update available");
-			MessageBoxButtons btnYesNo = MessageBoxButtons.YesNo;
-			DialogResult result = MessageBox.Show(question, cap, btnYesNo);
+			DialogResult result = MessageBox.Show(question, cap, MessageBoxButtons.YesNo);
 			if (DialogResult.Yes == result)
 			{
 				Util.LaunchBrowser(downloadUrl);
@@ -561,7 +553,7 @@ namespace PririRen
             int status = AppData.Instance.TryAuthenticate(parentalControls);
             // 401 is the HTTP unauthorized status and is treated as a wrong router password. Any
             // other non-zero status is Unknown.
-            if (401 == status)
+            if ((int)HttpStatusCode.Unauthorized == status)
             {
                 return RouterErrors.InvalidRouterPassword;
             }
@@ -632,9 +624,7 @@ namespace PririRen
         {
             if (InvokeRequired)
             {
-                SetUserAccountsDelegate foo =
-                    SetUserAccountsThreadSafe;
-                BeginInvoke(foo, new object[] { userAccounts });
+                BeginInvoke(new SetUserAccountsDelegate(SetUserAccountsThreadSafe), new object[] { userAccounts });
                 return;
             }
             SwitchToUserAccounts(userAccounts);
@@ -830,20 +820,16 @@ namespace PririRen
             {
                 Text = T.S("Live Parental Controls Disabler");
                 SetStatusThreadSafe(T.S("Status: disabling parental controls on the router"), WebsiteErrors.NoError, false);
-                DisableParentalControlsDelegate foo1 = DisableParentalControlsBackground;
-                foo1.BeginInvoke(null, null);
+                new DisableParentalControlsDelegate(DisableParentalControlsBackground).BeginInvoke(null, null);
                 return;
             }
 
             SetStatusThreadSafe(T.S("Status: detecting the router"), WebsiteErrors.NoError, false);
 
 			// kick off checking for auto updates at app startup (silent, in background)
-			AutoUpgradeCheckDelegate foo2 =
-			    AutoUpgradeCheckBackground;
-			foo2.BeginInvoke(null, null);
+			new AutoUpgradeCheckDelegate(AutoUpgradeCheckBackground).BeginInvoke(null, null);
 
-            SetupDetectionDelegate foo = SetupDetectionBackground;
-            foo.BeginInvoke(null, null);
+            new SetupDetectionDelegate(SetupDetectionBackground).BeginInvoke(null, null);
         }
 
 		/// <summary>

@@ -16,8 +16,7 @@ namespace PririRen
         static public void Log(Exception e)
         {
             // Only the message is logged, without type or stack trace.
-            String s = e.Message;
-            Log(s);
+            Log(e.Message);
         }
 
         static public void Log(NameValueCollection nvc)

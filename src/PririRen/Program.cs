@@ -70,7 +70,7 @@ namespace PririRen
 					{
 						useForcedFailure = false;
 						ffType = int.Parse(s);
-						if (ffType <= 6)
+						if (ffType <= (int)ForcedFailureType.DisablingParentalControlsFailed)
 						{
 							appData.ForcedFailure = (ForcedFailureType) ffType;
 						}

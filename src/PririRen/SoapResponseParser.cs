@@ -103,8 +103,7 @@ namespace PririRen {
                 return -1;
             }
 
-            responseCode = int.Parse(parentalControlStatusStr);
-            return responseCode;
+            return int.Parse(parentalControlStatusStr);
         }
 
         public static string ParseGetDNSMasqDeviceID(string soapResponse) {
@@ -115,8 +114,7 @@ namespace PririRen {
                 return null;
             }
 
-            string deviceID = GetElementValue(soapResponse, "NewDeviceID");
-            return deviceID;
+            return GetElementValue(soapResponse, "NewDeviceID");
         }
 
         public static int ParseSetDNSMasqDeviceID(string soapResponse) {
@@ -137,8 +135,7 @@ namespace PririRen {
                 return null;
             }
 
-            string modelName = GetElementValue(soapResponse, "ModelName");
-            return modelName;
+            return GetElementValue(soapResponse, "ModelName");
         }
 
         public static string ParseGetWan(string soapResponse) {
@@ -147,8 +144,7 @@ namespace PririRen {
                 return null;
             }
 
-            string wanMac = GetElementValue(soapResponse, "NewMACAddress");
-            return wanMac;
+            return GetElementValue(soapResponse, "NewMACAddress");
         }
     }
 }

@@ -77,8 +77,7 @@ namespace PririRen
             // 
             // buttonOk
             // 
-            buttonOk.Anchor = System.Windows.Forms.AnchorStyles.Bottom;
-            buttonOk.Anchor |= System.Windows.Forms.AnchorStyles.Right;
+            buttonOk.Anchor = System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right;
             buttonOk.Location = new System.Drawing.Point(263, 79);
             buttonOk.Name = "buttonOk";
             buttonOk.Size = new System.Drawing.Size(75, 23);
