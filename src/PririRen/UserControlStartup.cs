@@ -53,8 +53,7 @@ namespace PririRen
             FormMain formMain = AppData.Instance.FormMainInstance;
             if (formMain.InvokeRequired)
             {
-                SetStatusDelegate foo = SetStatusThreadSafe;
-                formMain.BeginInvoke(foo, s, error, stopProgress);
+                formMain.BeginInvoke(new SetStatusDelegate(SetStatusThreadSafe), s, error, stopProgress);
                 return;
             }
             labelStatus.Text = s;

@@ -30,8 +30,7 @@ namespace PririRen
             FormMain formMain = AppData.Instance.FormMainInstance;
             if (formMain.InvokeRequired)
             {
-                ShowLongErrorDelegate foo = ShowLongErrorThreadSafe;
-                formMain.BeginInvoke(foo);
+                formMain.BeginInvoke(new ShowLongErrorDelegate(ShowLongErrorThreadSafe));
                 return;
             }
             formMain.SwitchToStartupLongError();
